@@ -1,0 +1,9 @@
+namespace TellaDor.Services
+{
+    /// <summary>
+    /// The exercise a scene's services are initialized for.
+    /// </summary>
+    public interface IExerciseConfiguration
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace TellaDor.Services
+{
+    public enum ServiceFailureSubType
+    {
+        SUBCODE_OPERATION_FAILED
+    }
+}

@@ -1,0 +1,7 @@
+namespace TellaDor.Services
+{
+    public enum ServiceFailureType
+    {
+        SERVICE_ERROR
+    }
+}
