@@ -57,7 +57,7 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     Type ft = f.FieldType;
-                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && ft.IsClass && ft.IsSerializable && !ft.IsArray
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && ft.IsClass && ft.IsDefined(typeof(SerializableAttribute), false) && !ft.IsArray
                         && !typeof(Object).IsAssignableFrom(ft) && ft != typeof(string) && !ft.IsAbstract && !ft.IsGenericType
                         && ft.GetConstructor(Type.EmptyTypes) != null && f.GetValue(o) == null)
                         f.SetValue(o, Activator.CreateInstance(ft));
