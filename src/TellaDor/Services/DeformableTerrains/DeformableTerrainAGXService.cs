@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using DG.Tweening;
 using UnityEngine;
-using AGXUnity;
 using AGXUnity.Collide;
 using AGXUnity.Model;
-using AGXUnity.Utils;
 using TellaDor.Services.DeformableTerrains;
 using TellaDor.Services.Network;
 using TellaDor.Services.Network.Messages;

@@ -1,0 +1,10 @@
+namespace TellaDor.Services.DeformableTerrains
+{
+    /// <summary>
+    /// Handles the load a vehicle carries.
+    /// </summary>
+    public interface ILoadManager
+    {
+        float LoadPercentage { get; }
+    }
+}

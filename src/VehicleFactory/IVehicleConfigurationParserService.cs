@@ -1,0 +1,10 @@
+namespace VehicleFactory
+{
+    /// <summary>
+    /// The settings parsed from the vehicle configuration.
+    /// </summary>
+    public interface IVehicleConfigurationParserService
+    {
+        MotorVehicleParsedSettings MotorVehicleParsedSettings { get; }
+    }
+}

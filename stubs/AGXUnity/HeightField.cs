@@ -1,0 +1,5 @@
+// Stand-in for the AGX Dynamics plug-in's height-field shape (AGXUnity.Collide).
+namespace AGXUnity.Collide
+{
+    public class HeightField : UnityEngine.MonoBehaviour { }
+}

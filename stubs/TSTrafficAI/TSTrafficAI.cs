@@ -1,0 +1,2 @@
+// Stand-in for the traffic AI asset's car component (TSTrafficAI).
+public class TSTrafficAI : UnityEngine.MonoBehaviour { }
