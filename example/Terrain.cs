@@ -24,18 +24,12 @@ public static partial class Program
         var vehicles = new VehicleService();
         GameObject own = Vehicle(instructor ? "Instructor shovel" : "Trainee shovel");
         vehicles.RegisterMainVehicle(own.AddComponent<UserVehicle>());
-        GameObject other;
+        GameObject other = null;
         if (instructor)
         {
             var remote = new GameObject("Trainee shovel").AddComponent<RemoteVehicleHelper>();
-            remote.graphicVehicle = Vehicle("Trainee shovel (copy)");
+            remote.graphicVehicle = other = Vehicle("Trainee shovel (copy)");
             vehicles.RegisterRemoteVehicle(remote);
-            other = remote.graphicVehicle;
-        }
-        else
-        {
-            other = Vehicle("Instructor shovel (remote)");
-            other.AddComponent<UnloadZoneContainer>();
         }
 
         NetworkClient otherStation = ClientScene.ConnectLocalServer();
@@ -54,14 +48,16 @@ public static partial class Program
         Console.WriteLine("Height fields " + service.GetHeightFields().Count + ", unload zones " + service.GetUnloadZoneCheckers().Count
             + ", load manager " + service.GetUserLoadManager().LoadPercentage);
         Print(own);
-        Print(other);
         if (!instructor)
         {
+            // The instructor's vehicle is spawned on this station after the service has started.
+            other = Vehicle("Instructor shovel (remote)");
+            other.AddComponent<UnloadZoneContainer>();
             NetworkInstanceId id = other.GetComponent<NetworkIdentity>().netId;
             Console.WriteLine("Instructor sent netId " + id);
             new NetworkMessageService(otherStation).ClientSendMessageToServer((NetMessageType)MessageId.NET_IDENTITY_NET_MESSAGE, new NetIdentityNetMessage(id));
-            Print(other);
         }
+        Print(other);
 
         var cargo = (SceneryCargoManager)service.GetSceneryCargoManager();
         Console.WriteLine("Cargo manager net " + (cargo.NetService != null) + ", simulation " + cargo.IsSimulation);
