@@ -50,7 +50,7 @@ public static partial class Program
         Print(own);
         if (!instructor)
         {
-            // The instructor's vehicle is spawned on this station after the service has started.
+            // The instructor's vehicle spawns here after the service started.
             other = Vehicle("Instructor shovel (remote)");
             other.AddComponent<UnloadZoneContainer>();
             NetworkInstanceId id = other.GetComponent<NetworkIdentity>().netId;
@@ -65,7 +65,7 @@ public static partial class Program
         hopper.AddCargo(12.5f);
         other.GetComponent<UnloadZoneContainer>()?.AddCargo(8f);
         service.FinalizeInScene();
-        hopper.AddCargo(3f); // not reported: finalized
+        hopper.AddCargo(3f); // finalized: not reported
         var twice = Service(di);
         twice.OnServiceFailed += (s, t, st, m) => Console.WriteLine(t + "/" + st + ": " + m);
         twice.InitializeInScene(null);
