@@ -1,0 +1,14 @@
+// Stand-in for UnityEngine.EventSystems.EventSystem: the enabled one is current and holds the selected object.
+namespace UnityEngine.EventSystems
+{
+    public class EventSystem : MonoBehaviour
+    {
+        public static EventSystem current { get; set; }
+        public GameObject currentSelectedGameObject { get; private set; }
+
+        public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
+
+        void OnEnable() { current = this; }
+        void OnDisable() { if (current == this) current = null; }
+    }
+}
