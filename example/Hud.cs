@@ -31,7 +31,7 @@ public static partial class Program
         var help = (cpf.infoHelpGroup = Add(typeof(CanvasGroup), cpf).gameObject).GetComponent<CanvasGroup>();
         cpf.CPFConfirmReadEventName = "CPF_READ";
 
-        // Panel HCOM_X with descriptor HDES_X, its UI references wired as in the scene.
+        // Panel HCOM_X with descriptor HDES_X, UI references wired as a scene does.
         Component Panel(Type p)
         {
             var d = Add(p, screen).gameObject.AddComponent(p.Assembly.GetType(p.FullName.Replace("HCOM", "HDES")));
@@ -64,16 +64,16 @@ public static partial class Program
         {
             foreach (var (id, v) in r) tm.SetValue(id, v);
             Engine.Run(sec);
-            Console.WriteLine($"t={Time.time:F0}s {stage}; id help alpha {help.alpha}\n  " + string.Join(" | ", panels.Take(3).Select(Show)) + "\n  " + string.Join(" | ", panels.Skip(3).Select(Show)));
+            Console.WriteLine($"t={Time.time:F0}s {stage}; ID help alpha {help.alpha}\n  " + string.Join(" | ", panels.Take(3).Select(Show)) + "\n  " + string.Join(" | ", panels.Skip(3).Select(Show)));
         }
 
         Step("key off", 1, (BrakeOilTempNorm, 0.4f), (Velocity, 0), (CurrentDaytimeHour, 0), (AutomaticMode, 1), (AutomaticGear, 1), (DumpStatus, 0));
         var d = cpf.grid.GetComponentsInChildren<HUD_E_CPFDigit>();
         Transform s = EventSystem.current.currentSelectedGameObject.transform;
-        Console.WriteLine($"  id entry: {string.Join(",", d.Select(x => x.transform.parent.gameObject.name))}; chained {d.Skip(1).Select((x, i) => d[i].rightButton == x.gameObject).All(b => b)}"
+        Console.WriteLine($"  ID entry: {string.Join(",", d.Select(x => x.transform.parent.gameObject.name))}; chained {d.Skip(1).Select((x, i) => d[i].rightButton == x.gameObject).All(b => b)}"
             + $"; selected {s.parent.gameObject.name} (first: {screen.firstSelectableObject == s.gameObject})");
         Step("key on", 1, (Key1On, 1));
-        Step("tests over", 5);
+        Step("5 s on", 5);
         Step("engine on", 2, (EngineRunning, 1), (Velocity, 12.34f), (CurrentDaytimeHour, 7), (AutomaticMode, 4), (ManualGear, 3), (AutomaticGear, 3),
             (PreselectedGear, 4), (BrakeOilTempNorm, 0.6f), (AutoRetarderMode, 1), (LockedThrottle, 1), (DumpStatus, 2), (DumpUp, 1),
             (DumpPosition, 0.25f), (CurrentLoadingPercent, 75.5f), (Pitching, -3.2f), (SteerPosition, 0.5f), (ManualRetarder, 0.4f));
