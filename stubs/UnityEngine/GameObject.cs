@@ -43,7 +43,6 @@ namespace UnityEngine
         {
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
-            c.name = name;
             m_components.Add(c);
             FillSerializableFields(c);
             return c;
