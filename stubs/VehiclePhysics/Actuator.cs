@@ -1,5 +1,5 @@
 // Stand-in for the vehicle-physics SDK's actuators: a rotary one turns its angle, a linear one moves its position,
-// by the (smoothed) input times the rate each physics step, within their travel.
+// by the (smoothed) input times the rate each physics step, within their travel; a rotary one turns its joint's target.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -22,13 +22,18 @@ namespace VehiclePhysics
         public class Rotary : ActuatorBase
         {
             public VPVehicleJoint joint;
+            public Vector3 axis = Vector3.right;
             public float rate = 30;
             public float minAngle = -180;
             public float maxAngle = 180;
             public float angle { get; private set; }
 
             internal override void Reset() { angle = Mathf.Clamp(0, minAngle, maxAngle); }
-            internal override void Step(float dt) { angle = Mathf.Clamp(angle + Mathf.Clamp(input, -1, 1) * rate * dt, minAngle, maxAngle); }
+            internal override void Step(float dt)
+            {
+                angle = Mathf.Clamp(angle + Mathf.Clamp(input, -1, 1) * rate * dt, minAngle, maxAngle);
+                if (joint) joint.targetRotation = Quaternion.AngleAxis(angle, axis) * joint.originalRotation;
+            }
         }
 
         [Serializable]

@@ -72,7 +72,9 @@ namespace VehiclePhysics
         {
             if (m_vehicleEnabled == value) return;
             m_vehicleEnabled = value;
-            if (value) OnEnableVehicle(); else OnDisableVehicle();
+            if (!value) OnDisableVehicle();
+            // A behaviour that disables itself in OnEnableVehicle gets no more calls, and a later enable starts it again.
+            else { OnEnableVehicle(); if (!enabled) m_vehicleEnabled = false; }
         }
 
         // Enabling or disabling the behaviour on a running vehicle enables or disables it in the vehicle.
