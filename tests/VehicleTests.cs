@@ -151,6 +151,16 @@ public class VehicleTests : EngineFixture
         Assert.Equal(level, input[8]);
     }
 
+    [Fact]
+    public void AutoRetarderEnabledAboveArcRpmStartsFromTheRpmNotItsBusScale()
+    {
+        var dx = Help(out int[] input, out int[] state);
+        dx.autoRetarderControl = true;
+        state[1] = 2100000;
+        Drive(input, 0, 110);
+        Assert.Equal(10, input[8]);
+    }
+
     [Theory]
     [InlineData(2, 6, true)]
     [InlineData(3, 6, false)]

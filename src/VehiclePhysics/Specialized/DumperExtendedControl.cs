@@ -99,7 +99,7 @@ public class DumperExtendedControl : VehicleBehaviour
 		m_autoRetarder.minOutput = 0;
 		m_autoRetarder.maxOutput = 1;
 		m_autoRetarder.proportionalMode = PIDController.ProportionalMode.OnMeasurement;
-		m_autoRetarder.input = vehicle.data.Get(Channel.Vehicle, 1);
+		m_autoRetarder.input = vehicle.data.Get(Channel.Vehicle, 1) / 1000.0f;
 		m_autoRetarder.setpoint = arcRpm;
 		m_autoRetarder.output = 0;
 		m_autoRetarder.Initialize();
@@ -108,7 +108,7 @@ public class DumperExtendedControl : VehicleBehaviour
 		m_autoThrottle.minOutput = 0;
 		m_autoThrottle.maxOutput = 1;
 		m_autoThrottle.proportionalMode = PIDController.ProportionalMode.OnError;
-		m_autoThrottle.input = vehicle.data.Get(Channel.Vehicle, 1);
+		m_autoThrottle.input = vehicle.data.Get(Channel.Vehicle, 1) / 1000.0f;
 		m_autoThrottle.setpoint = 0;
 		m_autoThrottle.output = 0;
 		m_autoThrottle.Initialize();
