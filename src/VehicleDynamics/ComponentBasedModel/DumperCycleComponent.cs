@@ -1,4 +1,3 @@
-using DG.Tweening;
 using TellaDor.Models.DeformableTerrain;
 using TellaDor.Services.Gui;
 using TellaDor.Utils;
@@ -8,9 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using VehicleDynamics.Sensor;
-using VehicleDynamics.Utils;
 using Zenject;
-using VehicleDynamics.Utils.Interpolation;
 
 namespace VehicleDynamics.ComponentBasedModel
 {

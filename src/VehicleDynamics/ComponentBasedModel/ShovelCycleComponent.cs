@@ -1,17 +1,13 @@
-using DG.Tweening;
 using TellaDor.Models.DeformableTerrain;
-using TellaDor.Services.DeformableTerrain;
 using TellaDor.Services.Gui;
 using TellaDor.Services.Traffic;
 using TellaDor.Utils;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using VehicleDynamics.AGX;
 using VehicleDynamics.Sensor;
 using Zenject;
-using VehicleDynamics.Utils.Interpolation;
 namespace VehicleDynamics.ComponentBasedModel
 {
     /// <summary>
@@ -53,6 +49,12 @@ namespace VehicleDynamics.ComponentBasedModel
         protected float _currentCargoUnloadedSubcycle;
         protected float _currentCargoUnloadedSubcycleRatio;
         protected float _wastedCargoSubcycle;
+
+        // Means across trucks: truck time, pass time, truck load and truck distance.
+        private TinyMean meanTruckTime = new TinyMean();
+        private TinyMean epj = new TinyMean();
+        private TinyMean meanTruckLoad = new TinyMean();
+        private TinyMean epk = new TinyMean();
         
         public List<ShovelLoadCycle> LoadCycles { get { return loadCycles; } }
         public float CargoInVehicle { get; private set; }

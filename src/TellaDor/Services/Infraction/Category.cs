@@ -1,0 +1,8 @@
+namespace TellaDor.Services.Infraction
+{
+    public enum Category
+    {
+        Efficiency,
+        Security
+    }
+}

@@ -1,0 +1,7 @@
+namespace VehicleDynamics.ComponentBasedModel
+{
+    public interface IDumperBrakes
+    {
+        bool FrontBrakesOn { get; }
+    }
+}
