@@ -1,18 +1,22 @@
-// The cycle recorders' scene: a dumper driven through its load and haul zones, then a shovel and an excavator
-// loading a dumper pass by pass.
+// Cycle recorders: a dumper through its zones; a shovel and an excavator filling a dumper.
 using System;
-using System.Linq;
+using AGXUnity.Model;
 using TellaDor.Models.DeformableTerrain;
-using TellaDor.Services;
+using TellaDor.Services.DeformableTerrains;
 using TellaDor.Services.Gui;
 using TellaDor.Services.Infraction;
+using TellaDor.Services.Network;
+using TellaDor.Services.Traffic;
 using TellaDor.Services.WorkFlow;
 using TellaDor.SimulatorModes;
+using TellaDor.Vehicles;
 using UnityEngine;
+using UnityEngine.Networking;
 using VehicleDynamics;
 using VehicleDynamics.ComponentBasedModel;
 using VehicleDynamics.InputManagement;
 using VehicleDynamics.Sensor;
+using VehicleFactory;
 using VehiclePhysics;
 using VehiclePhysics.Specialized;
 using Zenject;
@@ -21,100 +25,74 @@ public static partial class Program
 {
     static partial void RunCycles()
     {
-        var workFlow = new WorkFlowService();
-        DiContainer di = CycleServices(workFlow);
-        UnloadZoneChecker load = Zone("LoadZone", UnloadZoneChecker.LoadZone.LoadZone, 20);
-        Zone("HaulZone", UnloadZoneChecker.LoadZone.None, 60);
-        GameObject dumper = CycleDumper(di);
-        Engine.Frame();
-        workFlow.EnterSimulation();
-
-        var body = dumper.GetComponent<DumperBodyLoad>();
-        var vehicle = dumper.GetComponent<VPVehicleController>();
-        Horn();
-        Drive(dumper.transform, 14);
-        Horn();
-        Drive(dumper.transform, 20);
-        Horn();
-        Engine.Run(11);
-        Console.WriteLine("body load " + body.GetCurrentLoad() + " t");
-        Horn();
-        vehicle.data.Set(Channel.Vehicle, 12, 3);
-        dumper.GetComponent<DumperExtendedControl>().frontBrakesEnabled = true;
-        dumper.transform.rotation = Quaternion.Euler(-5.71f, 0, 0);
-        Drive(dumper.transform, 60);
-        dumper.GetComponent<CycleComponent>().OnInfraction(new InfractionEventData { Category = Category.Security });
-        body.SetLoadPercentage(0);
-        dumper.transform.rotation = Quaternion.Euler(5.71f, 180, 0);
-        Drive(dumper.transform, 20);
-        Engine.Run(1);
-
-        var cycles = dumper.GetComponent<IDumperCycle>();
-        foreach (DumperLoadCycle c in cycles.DumperLoadCycles)
-            foreach (DumperLoadCycle.DumperSubcycle s in new[] { c.LoadCycle, c.UnloadCycle })
-                Console.WriteLine($"cycle {c.CycleNum} type {s.Type}: load {s.Load} t {s.LoadPercent}%, time {s.Time} s, accul {s.AcculTime} s, " +
-                    $"{s.Distance} m, slope {s.AVGSlopePercent}%, gear {s.AVGGear}, ARC {s.ARC}, security {s.SecurityErrors}");
-        Console.WriteLine($"AVGCycleTime {cycles.AVGCycleTime} s, AVGTruckDistance {cycles.AVGTruckDistance} m");
-    }
-
-    // The scene's installer: the mode, the work flow, the popups and the trainee's keys.
-    static DiContainer CycleServices(WorkFlowService workFlow, SimulatorModesService.Mode mode = SimulatorModesService.Mode.Simulation)
-    {
         var di = new DiContainer();
-        var input = new GameObject("Input").AddComponent<InputManager>();
-        di.Bind<ISimulatorModes>(new SimulatorModesService(mode));
-        di.Bind<IWorkFlowService>(workFlow);
-        di.Bind<IGuiService>(new GuiService());
-        di.Bind(input);
-        di.Bind<IInputService>(input);
-        return di;
-    }
-
-    static UnloadZoneChecker Zone(string name, UnloadZoneChecker.LoadZone type, float z)
-    {
-        var zone = new GameObject(name).AddComponent<UnloadZoneChecker>();
-        zone.loadZone = type;
-        zone.transform.position = new Vector3(0, 0, z);
-        Collider trigger = zone.gameObject.AddComponent<Collider>();
-        trigger.isTrigger = true;
-        trigger.size = new Vector3(10, 6, 10);
-        return zone;
-    }
-
-    // The dumper prefab: vehicle, help, body load, adapters, sensor, recorder and the "Player" collider.
-    static GameObject CycleDumper(DiContainer di)
-    {
-        var root = new GameObject("Dumper");
-        root.AddComponent<VPVehicleController>();
-        root.AddComponent<DumperExtendedControl>();
-        root.AddComponent<DumperBodyLoad>();
-        root.AddComponent<DumperFrontBrakes>();
-        root.AddComponent<VehicleGearbox>();
-        root.AddComponent<SensorControllerComponent>();
-        root.AddComponent<DumperCycleComponent>();
-        root.AddComponent<VehicleComponentContainer>();
-        var player = new GameObject("Player") { tag = "Player", layer = LayerMask.NameToLayer("P_UserVehicle") };
-        player.transform.SetParent(root.transform);
-        player.AddComponent<Collider>().size = new Vector3(3, 3, 5);
-        di.InjectGameObject(root);
-        return root;
-    }
-
-    static void Horn()
-    {
-        Input.Press(KeyCode.H);
-        Engine.Frame();
-        Input.Release(KeyCode.H);
-    }
-
-    // Drives along z at 10 m/s to the given z.
-    static void Drive(Transform vehicle, float z)
-    {
-        while (Mathf.Abs(vehicle.position.z - z) > 0.01f)
+        var flow = new WorkFlowService();
+        var vehicles = new VehicleService();
+        var traffic = new GameObject("Traffic").AddComponent<TrafficService>();
+        var terrain = new GameObject("Services", typeof(SceneryCargoManager)).AddComponent<DeformableTerrainAGXService>();
+        di.Bind<ISimulatorModes>(new SimulatorModesService(SimulatorModesService.Mode.Simulation));
+        di.Bind<IWorkFlowService>(flow); di.Bind<IGuiService>(new GuiService()); di.Bind(new GameObject("Input").AddComponent<InputManager>());
+        di.Bind<IVehicleService>(vehicles); di.Bind<ITrafficService>(traffic);
+        di.Bind<IVehicleConfigurationParserService>(new VehicleConfigurationParserService());
+        di.Bind<INetworkMessageService>(new NetworkMessageService(ClientScene.ConnectLocalServer()));
+        di.Bind<IDeformableTerrainsOperationsService>(terrain); di.InjectGameObject(terrain.gameObject);
+        new GameObject("Pit", typeof(AGXUnity.Model.DeformableTerrain));
+        var truck = new GameObject("Truck", typeof(TSTrafficAI)).AddComponent<UnloadZoneContainer>();
+        traffic.dumper = truck.GetComponent<TSTrafficAI>();
+        foreach (int z in new[] { 20, 60 })
         {
-            Vector3 p = vehicle.position;
-            vehicle.position = new Vector3(p.x, p.y, Mathf.MoveTowards(p.z, z, 10 / 60f));
-            Engine.Frame();
+            var box = new GameObject("Zone", typeof(UnloadZoneChecker)).AddComponent<Collider>();
+            box.isTrigger = true; box.size = Vector3.one * 10; box.transform.position = new Vector3(0, 0, z);
+            if (z < 40) box.GetComponent<UnloadZoneChecker>().loadZone = UnloadZoneChecker.LoadZone.LoadZone;
+        }
+        var root = new GameObject("Dumper", typeof(VPVehicleController), typeof(DumperExtendedControl), typeof(DumperBodyLoad),
+            typeof(DumperFrontBrakes), typeof(VehicleGearbox), typeof(SensorControllerComponent), typeof(DumperCycleComponent), typeof(VehicleComponentContainer));
+        var player = new GameObject("Player") { tag = "Player", layer = LayerMask.NameToLayer("P_UserVehicle") };
+        player.transform.SetParent(root.transform); player.AddComponent<Collider>().size = new Vector3(3, 3, 5);
+        di.InjectGameObject(root); Engine.Frame(); flow.EnterSimulation();
+        var t = root.transform;
+        foreach (float z in new float[] { 0, 14, 20 }) { CycleDrive(t, z); CycleKey(); }
+        Engine.Run(12); CycleKey();
+        root.GetComponent<VPVehicleController>().data.Set(Channel.Vehicle, 12, 3);
+        root.GetComponent<DumperExtendedControl>().frontBrakesEnabled = true;
+        t.rotation = Quaternion.Euler(-5.71f, 0, 0); CycleDrive(t, 60);
+        root.GetComponent<ILoad>().SetLoadPercentage(0); CycleDrive(t, 20);
+        var d = root.GetComponent<IDumperCycle>();
+        foreach (var c in d.DumperLoadCycles) foreach (var s in new[] { c.LoadCycle, c.UnloadCycle })
+                Console.WriteLine($"cycle {c.CycleNum}.{s.Type}: {s.Load}t {s.LoadPercent}% {s.Time}s/{s.AcculTime}s {s.Distance}m {s.AVGSlopePercent}% gear {s.AVGGear} ARC {s.ARC}");
+        Console.WriteLine($"means {d.AVGCycleTime}s {d.AVGTruckDistance}m");
+        GameObject.Destroy(root);
+        foreach (var recorder in new[] { typeof(ShovelCycleComponent), typeof(ExcavatorCycleComponent) })
+        {
+            var shovel = new GameObject("Shovel", typeof(UserVehicle), typeof(SensorControllerComponent), recorder, typeof(VehicleComponentContainer));
+            shovel.AddComponent<ShovelDescriptor>().shovel = shovel.AddComponent<DeformableTerrainShovel>();
+            vehicles.RegisterMainVehicle(shovel.GetComponent<UserVehicle>());
+            var bucket = shovel.AddComponent<VehicleCargoContainer>();
+            di.InjectGameObject(shovel);
+            if (!terrain.IsServiceReady) terrain.InitializeInScene(null);
+            var r = shovel.GetComponent<IShovelCycle>();
+            void Pass(float cargo, float landed, float wait)
+            {
+                bucket.SetCargo(cargo); CycleKey();
+                shovel.GetComponent<CycleComponent>().OnInfraction(new InfractionEventData { Category = Category.Efficiency });
+                shovel.transform.position += new Vector3(0, 0, 3); Engine.Run(2);
+                truck.AddCargo(landed); bucket.SetCargo(0); Engine.Run(wait);
+            }
+            CycleKey(); bucket.SetCargo(8); CycleKey();
+            traffic.loadingPoint = traffic.transform;
+            Pass(8, 7, 2.5f); Pass(9, 9, 2.5f); CycleKey(KeyCode.E);
+            Pass(6, 6, 0.5f); CycleKey(KeyCode.E);
+            Console.WriteLine($"{recorder.Name}: {r.CargosMoved}t {r.TotalSubcyclesCounter} passes; means {r.AVGTruckTime}s {r.AVGTruckLoad}t {r.AVGTruckDistance}m, pass {r.AVGCycleTime}s");
+            foreach (var c in r.LoadCycles)
+            {
+                Console.WriteLine($"truck {c.TruckNum}: {c.TruckLoad}t {c.TruckUnloads} unloads {c.TruckTime}s {c.TruckDistance}m");
+                foreach (var p in c.shovelCycle) Console.WriteLine($" pass {p.CycleNum}: {p.CycleLoad}t {p.CycleTime}s {p.CycleDistance}m eff {p.EfficiencyErrors}");
+            }
+            GameObject.Destroy(shovel);
         }
     }
+
+    static void CycleKey(KeyCode key = KeyCode.H) { Input.Press(key); Engine.Frame(); Input.Release(key); }
+
+    static void CycleDrive(Transform t, float z) { for (; t.position.z != z; Engine.Frame()) t.position = new Vector3(0, 0, Mathf.MoveTowards(t.position.z, z, 1 / 6f)); }
 }
