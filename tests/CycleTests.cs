@@ -1,13 +1,22 @@
+using System;
 using System.Linq;
+using AGXUnity.Model;
+using TellaDor.Models.DeformableTerrain;
+using TellaDor.Services.DeformableTerrains;
 using TellaDor.Services.Gui;
 using TellaDor.Services.Infraction;
+using TellaDor.Services.Network;
+using TellaDor.Services.Traffic;
 using TellaDor.Services.WorkFlow;
 using TellaDor.SimulatorModes;
+using TellaDor.Vehicles;
 using UnityEngine;
+using UnityEngine.Networking;
 using VehicleDynamics;
 using VehicleDynamics.ComponentBasedModel;
 using VehicleDynamics.InputManagement;
 using VehicleDynamics.Sensor;
+using VehicleFactory;
 using VehiclePhysics;
 using VehiclePhysics.Specialized;
 using Xunit;
@@ -71,6 +80,52 @@ public class CycleTests : EngineFixture
         Engine.Frame();
         Input.Release(key);
     }
+
+    GameObject shovel;
+    ShovelCycleComponent loader;
+    VehicleCargoContainer bucket;
+    UnloadZoneContainer truck;
+    TrafficService traffic;
+
+    public CycleTests() { NetworkServer.Reset(); }
+
+    // A shovel (or excavator) with its bucket; the traffic service's dumper; the terrain service as the scene starts it.
+    void Shovel(Type recorder, SimulatorModesService.Mode mode = SimulatorModesService.Mode.Simulation)
+    {
+        Services(mode);
+        var vehicles = new VehicleService();
+        di.Bind<IVehicleService>(vehicles);
+        di.Bind<IVehicleConfigurationParserService>(new VehicleConfigurationParserService());
+        di.Bind<INetworkMessageService>(new NetworkMessageService(ClientScene.ConnectLocalServer()));
+        new GameObject("Pit", typeof(AGXUnity.Model.DeformableTerrain));
+        truck = new GameObject("Truck", typeof(TSTrafficAI)).AddComponent<UnloadZoneContainer>();
+        traffic = new GameObject("Traffic").AddComponent<TrafficService>();
+        traffic.dumper = truck.GetComponent<TSTrafficAI>();
+        di.Bind<ITrafficService>(traffic);
+        var terrain = new GameObject("Services", typeof(SceneryCargoManager)).AddComponent<DeformableTerrainAGXService>();
+        di.Bind<IDeformableTerrainsOperationsService>(terrain);
+        di.InjectGameObject(terrain.gameObject);
+        shovel = new GameObject("Shovel", typeof(UserVehicle), typeof(SensorControllerComponent), recorder, typeof(VehicleComponentContainer));
+        shovel.AddComponent<ShovelDescriptor>().shovel = shovel.AddComponent<DeformableTerrainShovel>();
+        vehicles.RegisterMainVehicle(shovel.GetComponent<UserVehicle>());
+        bucket = new GameObject("Bucket").AddComponent<VehicleCargoContainer>();
+        bucket.transform.SetParent(shovel.transform);
+        di.InjectGameObject(shovel);
+        loader = shovel.GetComponent<ShovelCycleComponent>();
+        Engine.Frame();
+        terrain.InitializeInScene(null);
+    }
+
+    // A pass: cargo in the bucket, some of it lands in the dumper, the bucket is emptied to what is left.
+    void Pass(float cargo, float landed, float left = 0)
+    {
+        bucket.SetCargo(cargo);
+        Engine.Run(1);
+        truck.AddCargo(landed);
+        bucket.SetCargo(left);
+    }
+
+    ShovelLoadCycle Truck { get { return loader.LoadCycles.Last(); } }
 
     string LastPopup { get { return Logs.LastOrDefault(l => l.Contains("popup")); } }
 
@@ -148,5 +203,107 @@ public class CycleTests : EngineFixture
         Drive(20);
         Drive(60);
         Assert.Null(cycles.DumperLoadCycles);
+    }
+
+    [Fact]
+    public void ShovelPassesOpenOnCargoAndCloseTwoSecondsAfterEmptying()
+    {
+        Shovel(typeof(ShovelCycleComponent));
+        bucket.SetCargo(4);
+        bucket.SetCargo(8);
+        Engine.Frame();
+        Assert.Equal((1, 1, 80), (Truck.TruckNum, Truck.shovelCycle.Single().CycleNum, Truck.shovelCycle[0].CyclePercentLoad));
+        Pass(8, 7);
+        Engine.Run(1.9f);
+        Assert.Equal((0, 7), (Truck.TruckUnloads, Truck.shovelCycle[0].CycleLoad));
+        Engine.Run(0.2f);
+        Assert.Equal(1, Truck.TruckUnloads);
+        bucket.SetCargo(5);
+        Engine.Frame();
+        Assert.Equal(new[] { 1, 2 }, Truck.shovelCycle.Select(p => p.CycleNum));
+    }
+
+    [Theory]
+    [InlineData(7, 0.05f, 1)]
+    [InlineData(0, 0, 0)]
+    [InlineData(7, 0.2f, 0)]
+    public void APassClosesOnlyWhenCargoLandedAndTheBucketHoldsUnderOnePercent(float landed, float left, int unloads)
+    {
+        Shovel(typeof(ShovelCycleComponent));
+        Pass(8, landed, left);
+        Engine.Run(3);
+        Assert.Equal(unloads, Truck.TruckUnloads);
+    }
+
+    [Fact]
+    public void ShovelHornPlacesTheDumperWhenThereIsCargo()
+    {
+        Shovel(typeof(ShovelCycleComponent));
+        Press(KeyCode.H);
+        Assert.EndsWith("No hay suficiente carga", LastPopup);
+        bucket.SetCargo(5);
+        Press(KeyCode.H);
+        Assert.EndsWith("No es posible colocar el dumper en esa posición", LastPopup);
+        traffic.loadingPoint = new GameObject("Loading point").transform;
+        traffic.loadingPoint.position = new Vector3(4, 0, 9);
+        truck.gameObject.SetActive(false);
+        Press(KeyCode.H);
+        Assert.True(truck.gameObject.activeSelf);
+        Assert.Equal(new Vector3(4, 0, 9), truck.transform.position);
+        Press(KeyCode.H);
+        Assert.EndsWith("Actualmente se está cargando un dumper, ciérrelo antes de continuar.", LastPopup);
+    }
+
+    [Fact]
+    public void EndOfTruckAveragesResetsAndRemovesTheDumper()
+    {
+        Shovel(typeof(ShovelCycleComponent));
+        traffic.loadingPoint = traffic.transform;
+        Pass(8, 7);
+        Press(KeyCode.H);
+        Engine.Run(3);
+        Pass(9, 9);
+        Engine.Run(1);
+        Press(KeyCode.E);
+        Engine.Run(2);
+        Assert.Equal((1, 16, 2), (Truck.TruckUnloads, loader.CargosMoved, loader.TotalSubcyclesCounter));
+        Assert.Equal((Truck.TruckTime, 16, 3), (loader.AVGTruckTime, loader.AVGTruckLoad, loader.AVGCycleTime));
+        Assert.False(truck.gameObject.activeSelf);
+        bucket.SetCargo(3);
+        Engine.Frame();
+        Assert.Equal((2, 1), (Truck.TruckNum, Truck.shovelCycle.Single().CycleNum));
+    }
+
+    [Theory]
+    [InlineData(typeof(ShovelCycleComponent), 6)]
+    [InlineData(typeof(ExcavatorCycleComponent), 0)]
+    public void OnlyTheShovelRecordsDistances(Type recorder, int distance)
+    {
+        Shovel(recorder);
+        bucket.SetCargo(8);
+        shovel.transform.position = new Vector3(0, 0, distance == 0 ? 6 : distance);
+        Engine.Frame();
+        Assert.Equal((distance, distance), (Truck.TruckDistance, Truck.shovelCycle[0].CycleDistance));
+    }
+
+    [Theory]
+    [InlineData(Category.Efficiency, 1, 0)]
+    [InlineData(Category.Security, 0, 1)]
+    public void ShovelInfractionsCountOnlyOnAnOpenPass(Category category, int efficiency, int security)
+    {
+        Shovel(typeof(ShovelCycleComponent));
+        loader.OnInfraction(new InfractionEventData { Category = category });
+        bucket.SetCargo(8);
+        loader.OnInfraction(new InfractionEventData { Category = category });
+        Assert.Equal((efficiency, security), (Truck.shovelCycle[0].EfficiencyErrors, Truck.shovelCycle[0].SecurityErrors));
+    }
+
+    [Fact]
+    public void ShovelRecordsNothingOutsideSimulation()
+    {
+        Shovel(typeof(ShovelCycleComponent), SimulatorModesService.Mode.Replay);
+        bucket.SetCargo(8);
+        Engine.Frame();
+        Assert.Null(loader.LoadCycles);
     }
 }
