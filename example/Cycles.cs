@@ -3,6 +3,7 @@ using System;
 using System.Linq;
 using AGXUnity.Model;
 using TellaDor.Models.DeformableTerrain;
+using TellaDor.Services;
 using TellaDor.Services.DeformableTerrains;
 using TellaDor.Services.Gui;
 using TellaDor.Services.Infraction;
@@ -32,7 +33,7 @@ public static partial class Program
         var traffic = new GameObject("Traffic").AddComponent<TrafficService>();
         var terrain = new GameObject("Terrain", typeof(SceneryCargoManager)).AddComponent<DeformableTerrainAGXService>();
         di.Bind<ISimulatorModes>(new SimulatorModesService(SimulatorModesService.Mode.Simulation));
-        di.Bind<IWorkFlowService>(flow); di.Bind<IGuiService>(new GuiService()); di.Bind(new GameObject("Input").AddComponent<InputManager>());
+        di.Bind<IWorkFlowService>(flow); di.Bind<IGuiService>(new GuiService()); di.Bind<IInputService>(new GameObject("Input").AddComponent<InputManager>());
         di.Bind<IVehicleService>(vehicles); di.Bind<ITrafficService>(traffic);
         di.Bind<IVehicleConfigurationParserService>(new VehicleConfigurationParserService());
         di.Bind<INetworkMessageService>(new NetworkMessageService(ClientScene.ConnectLocalServer()));

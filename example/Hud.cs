@@ -21,6 +21,7 @@ public static partial class Program
         di.Bind(tm);
         di.Bind(new GameObject("Services").AddComponent<CoroutineService>());
         di.Bind<IConfiguration>(new SettingsConfiguration("Settings"));
+        di.Bind<IInputService>(new GameObject("Input").AddComponent<VehicleDynamics.InputManagement.InputManager>());
         new GameObject("EventSystem", typeof(EventSystem));
         Component Add(Type t, Component p) { var g = new GameObject(t.Name); g.transform.SetParent(p.transform, false); return g.AddComponent(t); }
 

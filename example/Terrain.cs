@@ -46,7 +46,7 @@ public static partial class Program
         service.InitializeInScene(null);
         foreach (var t in service.GetDeformableTerrains()) Console.WriteLine(t.name + " shovels: " + string.Join(", ", t.Shovels.Select(s => s.name)));
         Console.WriteLine("Height fields " + service.GetHeightFields().Count + ", unload zones " + service.GetUnloadZoneCheckers().Count
-            + ", load manager " + service.GetUserLoadManager().LoadPercentage);
+            + ", load manager " + ((service.GetUserLoadManager() as UnityEngine.Object)?.name ?? "none (a shovel carries no cart load)"));
         Print(own);
         if (!instructor)
         {

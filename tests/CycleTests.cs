@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using AGXUnity.Model;
+using TellaDor.Services;
 using TellaDor.Models.DeformableTerrain;
 using TellaDor.Services.DeformableTerrains;
 using TellaDor.Services.Gui;
@@ -35,7 +36,7 @@ public class CycleTests : EngineFixture
         di.Bind<ISimulatorModes>(new SimulatorModesService(mode));
         di.Bind<IWorkFlowService>(workFlow);
         di.Bind<IGuiService>(new GuiService());
-        di.Bind(input);
+        di.Bind<IInputService>(input);
     }
 
     static void Zone(UnloadZoneChecker.LoadZone type, float z)

@@ -10,6 +10,7 @@ using TellaDor.SimulatorModes;
 using TellaDor.Vehicles;
 using UnityEngine;
 using UnityEngine.Networking;
+using VehicleDynamics.ComponentBasedModel;
 using VehicleDynamics;
 using VehicleFactory;
 using Xunit;
@@ -145,12 +146,13 @@ public class TerrainServiceTests : EngineFixture
     public void GettersReturnSceneAndFinalizeStopsCargoReports()
     {
         GameObject main = Main();
+        var load = main.AddComponent<DumperBodyLoad>();
         var zone = new GameObject("Zone", typeof(UnloadZoneChecker), typeof(UnloadZoneContainer));
         var service = Start(Mode.Simulation, 2);
         Assert.Equal(UnityEngine.Object.FindObjectsOfType<AGXUnity.Model.DeformableTerrain>(), service.GetDeformableTerrains());
         Assert.Equal(UnityEngine.Object.FindObjectsOfType<HeightField>(), service.GetHeightFields());
         Assert.Equal(new[] { zone.GetComponent<UnloadZoneChecker>() }, service.GetUnloadZoneCheckers());
-        Assert.Same(main.GetComponent<BucketManager>(), service.GetUserLoadManager());
+        Assert.Same(load, service.GetUserLoadManager());
         zone.GetComponent<UnloadZoneContainer>().AddCargo(5f);
         service.FinalizeInScene();
         zone.GetComponent<UnloadZoneContainer>().AddCargo(7f);

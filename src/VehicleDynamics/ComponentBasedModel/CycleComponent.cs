@@ -4,7 +4,7 @@ using TellaDor.Services.Infraction;
 using TellaDor.Services.Traffic;
 using TellaDor.Services.WorkFlow;
 using TellaDor.SimulatorModes;
-using VehicleDynamics.InputManagement;
+using TellaDor.Services;
 using VehicleDynamics.Sensor;
 using Zenject;
 
@@ -21,26 +21,26 @@ namespace VehicleDynamics.ComponentBasedModel
         [Inject] protected IGuiService _guiService;
         [Inject] protected IDeformableTerrainsOperationsService _deformableTerrainsService;
         [Inject] protected ITrafficService _trafficService;
-        [Inject] protected InputManager _inputManager;
+        [Inject] protected IInputService _inputService;
         protected SensorControllerComponent _sensorController;
         protected ISceneryCargoManager _sceneryCargoManager;
 
         public override void InjectDependencies(IContainer container)
         {
             _sensorController = container.GetVehicleComponent<SensorControllerComponent>();
-            if (_inputManager != null)
+            if (_inputService != null)
             {
-                _inputManager.OnClaxonPressed += OnClaxonPressed;
-                _inputManager.OnEndOfTruckPressed += OnEndOfTruckPressed;
+                _inputService.OnClaxonPressed += OnClaxonPressed;
+                _inputService.OnEndOfTruckPressed += OnEndOfTruckPressed;
             }
         }
 
         public override void Shutdown()
         {
-            if (_inputManager != null)
+            if (_inputService != null)
             {
-                _inputManager.OnClaxonPressed -= OnClaxonPressed;
-                _inputManager.OnEndOfTruckPressed -= OnEndOfTruckPressed;
+                _inputService.OnClaxonPressed -= OnClaxonPressed;
+                _inputService.OnEndOfTruckPressed -= OnEndOfTruckPressed;
             }
         }
 

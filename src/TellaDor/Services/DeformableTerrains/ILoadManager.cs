@@ -5,6 +5,5 @@ namespace TellaDor.Services.DeformableTerrains
     /// </summary>
     public interface ILoadManager
     {
-        float LoadPercentage { get; }
     }
 }
