@@ -50,7 +50,7 @@ namespace VehicleDynamics.ComponentBasedModel
         protected float _currentCargoUnloadedSubcycleRatio;
         protected float _wastedCargoSubcycle;
 
-        // Means across trucks: truck time, pass time, truck load and truck distance.
+        // Means kept across trucks, for the whole component.
         private TinyMean meanTruckTime = new TinyMean();
         private TinyMean epj = new TinyMean();
         private TinyMean meanTruckLoad = new TinyMean();
