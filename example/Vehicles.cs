@@ -63,5 +63,9 @@ public static partial class Program
         Ex("keys 2.5 s", 2.5f);
         Input.Press(KeyCode.LeftControl); Ex("Ctrl 1 s", 1);
         ec.GetComponent<ExcavatorControlInput>().enabled = false; Ex($"input off ({ec.sideshiftInput} {ec.swingInput} {ec.boomInput} {ec.stickInput} {ec.bucketInput})", 1);
+
+        var lone = V<DumperControlInput>(); // no dump body
+        var plain = new GameObject("plain", typeof(VehicleBase)).AddComponent<DumperExtendedControl>(); // not a VPVehicleController
+        Engine.Frame(); WriteLine($"enabled: input without body {lone.enabled}, help on a plain vehicle {plain.enabled}");
     }
 }
