@@ -90,6 +90,11 @@ public static partial class Program
                     string.Concat(c.shovelCycle.Select(p => $" {p.CycleNum}: {p.CycleLoad}t {p.CycleTime}s {p.CycleDistance}m eff {p.EfficiencyErrors};")));
             GameObject.Destroy(shovel);
         }
+        di.Bind<ISimulatorModes>(new SimulatorModesService(SimulatorModesService.Mode.Replay));
+        var replay = new GameObject("Replay dumper", typeof(SensorControllerComponent), typeof(DumperCycleComponent), typeof(VehicleComponentContainer));
+        new GameObject("Player", typeof(Collider)) { tag = "Player" }.transform.SetParent(replay.transform);
+        di.InjectGameObject(replay); Engine.Frame(); CycleDrive(replay.transform, 20);
+        Console.WriteLine("replay mode: " + (replay.GetComponent<IDumperCycle>().DumperLoadCycles?.Count ?? 0) + " cycles recorded");
     }
 
     static void CycleKey(KeyCode key = KeyCode.H) { Input.Press(key); Engine.Frame(); Input.Release(key); }
