@@ -18,7 +18,6 @@ public static partial class Program
 {
     static partial void RunTerrain(bool instructor)
     {
-        NetworkServer.Reset();
         foreach (string name in new[] { "Pit", "Stockpile" }) new GameObject(name, typeof(AGXUnity.Model.DeformableTerrain), typeof(HeightField));
         var hopper = new GameObject("Hopper", typeof(Collider), typeof(UnloadZoneChecker)).AddComponent<UnloadZoneContainer>();
         var vehicles = new VehicleService();

@@ -88,8 +88,6 @@ public class CycleTests : EngineFixture
     UnloadZoneContainer truck;
     TrafficService traffic;
 
-    public CycleTests() { NetworkServer.Reset(); }
-
     // A shovel (or excavator) with its bucket; the traffic service's dumper; the terrain service as the scene starts it.
     void Shovel(Type recorder, SimulatorModesService.Mode mode = SimulatorModesService.Mode.Simulation)
     {

@@ -24,8 +24,6 @@ public class TerrainServiceTests : EngineFixture
     readonly List<IService> _ready = new List<IService>();
     NetworkMessageService _net;
 
-    public TerrainServiceTests() { NetworkServer.Reset(); }
-
     static GameObject Vehicle(string name, bool shovel = true)
     {
         var go = new GameObject(name, typeof(NetworkIdentity), typeof(BucketManager), typeof(ShovelManager), typeof(AGXParticlesDetector));

@@ -20,7 +20,7 @@ namespace UnityEngine
                 .Where(b => !b.m_destroyed && (!running || b.running));
         }
 
-        /// <summary>Destroys every object and sets time, input and physics back to their start.</summary>
+        /// <summary>Destroys every object and sets time, input, physics and the network back to their start.</summary>
         public static void Reset()
         {
             foreach (GameObject go in Scene) if (go.transform.parent == null) Object.Destroy(go);
@@ -29,6 +29,7 @@ namespace UnityEngine
             s_fixedTime = 0;
             Time.Reset();
             Input.Reset();
+            Networking.NetworkServer.Reset();
         }
 
         /// <summary>Runs frames of deltaTime seconds until the given seconds have passed.</summary>

@@ -40,8 +40,7 @@ namespace UnityEngine.Networking
         public static void RegisterHandler(short msgType, NetworkMessageDelegate handler) { s_handlers[msgType] = handler; }
         public static void UnregisterHandler(short msgType) { s_handlers.Remove(msgType); }
 
-        /// <summary>Drops the handlers and the connections.</summary>
-        public static void Reset() { s_handlers.Clear(); s_connections.Clear(); }
+        internal static void Reset() { s_handlers.Clear(); s_connections.Clear(); }
 
         internal static void Connect(NetworkConnection conn) { s_connections.Add(conn); }
         internal static void Receive(short msgType, MessageBase msg, NetworkConnection from) { Dispatch(s_handlers, msgType, msg, from); }
