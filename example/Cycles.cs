@@ -87,7 +87,7 @@ public static partial class Program
             Console.WriteLine($"{recorder.Name}: {r.CargosMoved}t {r.TotalSubcyclesCounter} passes; means {r.AVGTruckTime}s {r.AVGTruckLoad}t {r.AVGTruckDistance}m, pass {r.AVGCycleTime}s");
             foreach (var c in r.LoadCycles)
                 Console.WriteLine($"truck {c.TruckNum}: {c.TruckLoad}t {c.TruckUnloads} unloads {c.TruckTime}s {c.TruckDistance}m; passes" +
-                    string.Concat(c.shovelCycle.Select(p => $" {p.CycleNum}: {p.CycleLoad}t {p.CycleTime}s {p.CycleDistance}m eff {p.EfficiencyErrors};")));
+                    string.Concat(c.shovelCycle.Select(p => $" {p.CycleNum}: {p.CycleLoad}t {p.CyclePercentLoad}% {p.CycleTime}s {p.CycleDistance}m eff {p.EfficiencyErrors};")));
             GameObject.Destroy(shovel);
         }
         di.Bind<ISimulatorModes>(new SimulatorModesService(SimulatorModesService.Mode.Replay));

@@ -204,10 +204,12 @@ public class CycleTests : EngineFixture
         Assert.Null(cycles.DumperLoadCycles);
     }
 
-    [Fact]
-    public void ShovelPassesOpenOnCargoAndCloseTwoSecondsAfterEmptying()
+    [Theory]
+    [InlineData(typeof(ShovelCycleComponent))]
+    [InlineData(typeof(ExcavatorCycleComponent))]
+    public void ShovelPassesOpenOnCargoAndCloseTwoSecondsAfterEmptying(Type recorder)
     {
-        Shovel(typeof(ShovelCycleComponent));
+        Shovel(recorder);
         bucket.SetCargo(4);
         bucket.SetCargo(8);
         Engine.Frame();
@@ -216,7 +218,7 @@ public class CycleTests : EngineFixture
         Engine.Run(1.9f);
         Assert.Equal((0, 7), (Truck.TruckUnloads, Truck.shovelCycle[0].CycleLoad));
         Engine.Run(0.2f);
-        Assert.Equal(1, Truck.TruckUnloads);
+        Assert.Equal((1, 80), (Truck.TruckUnloads, Truck.shovelCycle[0].CyclePercentLoad));
         bucket.SetCargo(5);
         Engine.Frame();
         Assert.Equal(new[] { 1, 2 }, Truck.shovelCycle.Select(p => p.CycleNum));

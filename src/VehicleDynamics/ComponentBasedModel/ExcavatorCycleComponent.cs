@@ -26,7 +26,7 @@ namespace VehicleDynamics.ComponentBasedModel
             {
                 currentLoadSubcycle.CycleTime = (int)(Time.unscaledTime - _initialSubcycleTime);
                 currentLoadSubcycle.CycleLoad = (int) _currentCargoUnloadedSubcycle;
-                currentLoadSubcycle.CyclePercentLoad = Mathf.RoundToInt(_currentCargoSubcycleRatio * 100);
+                currentLoadSubcycle.CyclePercentLoad = Mathf.RoundToInt(_maxCargoSubcycleRatio * 100);
             }
         }
     }

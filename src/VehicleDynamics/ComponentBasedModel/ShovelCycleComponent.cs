@@ -383,7 +383,7 @@ namespace VehicleDynamics.ComponentBasedModel
                 currentLoadSubcycle.CycleTime = (int)(Time.unscaledTime - _initialSubcycleTime);
                 currentLoadSubcycle.CycleDistance = (int)(_sensorController.DistanceTraveledInMeters - _initialSubcycleDistance);
                 currentLoadSubcycle.CycleLoad = (int) _currentCargoUnloadedSubcycle;
-                currentLoadSubcycle.CyclePercentLoad = Mathf.RoundToInt(_currentCargoSubcycleRatio * 100);               
+                currentLoadSubcycle.CyclePercentLoad = Mathf.RoundToInt(_maxCargoSubcycleRatio * 100);               
             }
         }
         
