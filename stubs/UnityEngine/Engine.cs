@@ -50,14 +50,14 @@ namespace UnityEngine
                 s_fixedTime += Time.fixedDeltaTime;
                 Time.time = Time.unscaledTime = s_fixedTime;
                 Time.deltaTime = Time.fixedDeltaTime;
-                foreach (MonoBehaviour b in Behaviours(true)) if (b.running) b.Send("FixedUpdate");
+                foreach (MonoBehaviour b in Behaviours(true)) b.Send("FixedUpdate");
                 UpdateTriggers();
             }
             Time.time = Time.unscaledTime = frameTime;
             Time.deltaTime = deltaTime;
-            foreach (MonoBehaviour b in Behaviours(true)) if (b.running) b.Send("Update");
+            foreach (MonoBehaviour b in Behaviours(true)) b.Send("Update");
             foreach (MonoBehaviour b in Behaviours(true)) b.ResumeRoutines(false);
-            foreach (MonoBehaviour b in Behaviours(true)) if (b.running) b.Send("LateUpdate");
+            foreach (MonoBehaviour b in Behaviours(true)) b.Send("LateUpdate");
             foreach (MonoBehaviour b in Behaviours(true)) b.ResumeRoutines(true);
             Input.EndFrame();
         }
