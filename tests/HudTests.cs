@@ -122,6 +122,9 @@ public class HudTests : EngineFixture
         Assert.InRange(Angle(), -90.1f, -89.9f);
         Run(3, (BrakeOilTempNorm, 0.4f));
         Assert.InRange(Angle(), -60.1f, -59.9f);
+        Run(1 / 60f, (BrakeOilTempNorm, 0.9f));
+        Run(3, (BrakeOilTempNorm, 0.3f));
+        Assert.InRange(Angle(), -45.1f, -44.9f);
         Run(3, (Key1On, 0));
         Assert.InRange(Angle(), -0.1f, 0.1f);
     }
@@ -141,11 +144,22 @@ public class HudTests : EngineFixture
         Assert.Equal("12.3|07:00|1210.1|F|3", Texts());
         foreach (var (mode, text) in new[] { (1, "N"), (2, "R"), (3, "N") })
         {
-            Run(0.1f, (AutomaticMode, mode), (CurrentDaytimeHour, 14));
-            Assert.Equal("12.3|14:00|1210.1|" + text + "|", Texts());
+            Run(0.1f, (AutomaticMode, mode), (CurrentDaytimeHour, 14.25f));
+            Assert.Equal("12.3|14:25|1210.1|" + text + "|", Texts());
         }
         Run(0.1f, (Key1On, 0));
         Assert.Equal("||||", Texts());
+    }
+
+    [Fact]
+    public void DisplayWithoutAManualGearTextShowsTheMode()
+    {
+        var d = Panel<HCOM_PI_DP_DisplayScreen, HDES_PI_DP_DisplayScreen>();
+        d.gearText1 = null;
+        Show();
+        Run(5.1f, (Key1On, 1), (AutomaticMode, 2));
+        Assert.Equal("R", d.gearText2.text);
+        Assert.Empty(Logs);
     }
 
     [Fact]
@@ -178,6 +192,8 @@ public class HudTests : EngineFixture
         Assert.Equal("000001|000010", Lit(lamps) + "|" + Lit(d.topBoxImages));
         Run(0.1f, (Key1On, 0));
         Assert.Equal("000000|100000", Lit(lamps) + "|" + Lit(d.topBoxImages));
+        Run(0.1f, (Key1On, 1));
+        Assert.Equal("000010", Lit(d.topBoxImages));
     }
 
     [Fact]
@@ -210,7 +226,7 @@ public class HudTests : EngineFixture
         Run(0.1f, (SteerPosition, 0.5f), (ManualRetarder, 0.4f), (AutoRetarderMode, 1));
         Assert.Equal(315f, d.steeringImage.transform.eulerAngles.z, 3);
         Assert.Equal(0.4f, d.retarderSlider.value);
-        Assert.Equal("0.50|40.00%|ON", string.Join("|", d.steeringDegreesText.text, d.retarderPercentageText.text, d.autoRetarderText.text));
+        Assert.Equal("45.00|40.00%|ON", string.Join("|", d.steeringDegreesText.text, d.retarderPercentageText.text, d.autoRetarderText.text));
         Run(0.1f, (AutoRetarderMode, 0.99f));
         Assert.Equal("OFF", d.autoRetarderText.text);
     }

@@ -37,14 +37,15 @@ namespace TellaDor.HUD
             // Both coroutines run on this MonoBehaviour, so they stop if the object is disabled
             // before they finish.
             StartCoroutine(PopulateScreen(_screen, _descriptor));
+            _descriptorCpfDigits.infoHelpGroup.GetComponent<CanvasGroup>().alpha = 0f;
             StartCoroutine(ShowInfoIcon());
             base.ShowComponent(screenData);
         }
 
         private IEnumerator ShowInfoIcon()
         {
-            // The help icon stays hidden (alpha 0 from InitializeComponent) for five seconds after
-            // each show.
+            // The help icon stays hidden (alpha 0 from ShowComponent) for five seconds after each
+            // show.
             yield return new WaitForSeconds(5);
             _descriptorCpfDigits.infoHelpGroup.GetComponent<CanvasGroup>().alpha = 1f;
         }

@@ -14,6 +14,7 @@ namespace TellaDor.HUD
         private HDES_PI_DP_BrakeOilTempNeedle _descriptor;
         protected NeedleHandler _needleHandler;
         private float oilTemperature = 0;
+        private int rotationCount = 0;
 
         public override void InitializeComponent(IHScreen screen, IHComponentDescriptor descriptor)
         {
@@ -98,8 +99,8 @@ namespace TellaDor.HUD
   
         internal void SetBrakeOilTemperatureNeedle(float value)
         {
-            // Each call starts a new coroutine without stopping older ones, so several may move
-            // the same pivot in turn.
+            // Each call starts a new coroutine; older ones stop at their next step, so only the
+            // latest moves the pivot.
             coroutineService.StartCoroutine(this, SimulatedRotation(_descriptor.brakeOilTempNeedle, () => value));
         }
 
@@ -110,6 +111,7 @@ namespace TellaDor.HUD
 
         private IEnumerator<float> SimulatedRotation(AbstractHComponentDescriptor.Needle needle, Func<float> value)
         {
+            var rotation = ++rotationCount;
             var currentValue = _needleHandler.KeepAngleInBounds(needle.Pivot.localEulerAngles.z);
             // The first target is not put through KeepAngleInBounds, while the one computed inside
             // the loop is.
@@ -121,6 +123,7 @@ namespace TellaDor.HUD
             {
                 destinationValue = _needleHandler.KeepAngleInBounds(_needleHandler.CalculateRotation(needle, _needleHandler.CalculateNeedleValue(needle, value)));
                 yield return CoroutineUtils.WaitForTheNextFrame();
+                if (rotation != rotationCount) yield break;
                 // Lerp by NeedleVelocity * deltaTime eases the motion: at a velocity of 5 and 60
                 // fps, each frame covers about 8% of the remaining gap.
                 currentValue = _needleHandler.KeepAngleInBounds(UnityEngine.Mathf.Lerp(currentValue, destinationValue, _needleHandler.NeedleVelocity * UnityEngine.Time.deltaTime));

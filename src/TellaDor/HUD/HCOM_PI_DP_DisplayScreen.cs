@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using TellaDor.Services;
 using TellaDor.Services.Telemetry;
 using TMPro;
@@ -155,9 +156,9 @@ namespace TellaDor.HUD
                 timeValue = value2;
                 if (value2 != 0)
                 {
-                    // Splits on a comma, so the minutes part depends on a culture using a comma
-                    // decimal separator; elsewhere only the hour part is found and ":00" is added.
-                    string[] fakeTime = value2.ToString().Split(',');
+                    // Splits on the decimal point, whatever the system's culture; a whole hour has
+                    // no minutes part and ":00" is added.
+                    string[] fakeTime = value2.ToString(CultureInfo.InvariantCulture).Split('.');
                     // Pads hours below 10 to two digits, e.g. 7.3 gives "07" and "3", so "07:3".
                     if (value2 < 10)
                     {
@@ -198,15 +199,15 @@ namespace TellaDor.HUD
                 {
                     case 1:
                         _descriptor.gearText2.text = "N";
-                        _descriptor.gearText1.text = "";
+                        if (_descriptor.gearText1 != null) _descriptor.gearText1.text = "";
                         break;
                     case 2:
                         _descriptor.gearText2.text = "R";
-                        _descriptor.gearText1.text = "";
+                        if (_descriptor.gearText1 != null) _descriptor.gearText1.text = "";
                         break;
                     case 3:
                         _descriptor.gearText2.text = "N";
-                        _descriptor.gearText1.text = "";
+                        if (_descriptor.gearText1 != null) _descriptor.gearText1.text = "";
                         break;
                     case 4:
                         _descriptor.gearText2.text = "F";

@@ -74,7 +74,7 @@ namespace TellaDor.HUD
         private void CheckValues()
         {
             if (_telemetryService.TryGetValue(TelemetryId.LockedThrottle, out var value)
-                && _descriptor.wheelImage != null && value != lockedThrottleValue)
+                && _descriptor.lockAccekeratorImage != null && value != lockedThrottleValue)
             {
                 lockedThrottleValue = value;
                 ApplyOnPanel(TelemetryId.LockedThrottle, lockedThrottleValue);
@@ -82,7 +82,7 @@ namespace TellaDor.HUD
             }
 
             if (_telemetryService.TryGetValue(TelemetryId.AutoRetarderMode, out var value2)
-                && _descriptor.wheelImage != null && value2 != retarderValue)
+                && _descriptor.retarderImage != null && value2 != retarderValue)
             {
                 retarderValue = value2;
                 ApplyOnPanel(TelemetryId.AutoRetarderMode, retarderValue);
@@ -91,15 +91,16 @@ namespace TellaDor.HUD
 
             if (_telemetryService.TryGetValue(TelemetryId.DumpStatus, out var value3))
             {
-                // With the key off, the body always shows image 0; this path does not check that
-                // topBoxImages is non-empty.
+                // With the key off, the body always shows image 0, and the position is forgotten so
+                // that key on shows it again.
                 if (KeyState == 0)
                 {
                     foreach (var image in _descriptor.topBoxImages)
                     {
                         SetActive(image, false);
                     }
-                    SetActive(_descriptor.topBoxImages[0], true);
+                    if (_descriptor.topBoxImages.Length != 0) SetActive(_descriptor.topBoxImages[0], true);
+                    topBoxValue = 0f;
                 }
                 else
                 {

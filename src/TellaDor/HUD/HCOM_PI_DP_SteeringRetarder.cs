@@ -87,7 +87,7 @@ namespace TellaDor.HUD
 
         public void SetDegreesText(float data)
         {
-            _descriptor.steeringDegreesText.text = data.ToString("F2");
+            _descriptor.steeringDegreesText.text = (data * _descriptor.maxValueRot).ToString("F2");
         }
     }
 
