@@ -61,8 +61,8 @@ public static partial class Program
         CycleDrive(t, 20);
         var d = root.GetComponent<IDumperCycle>();
         foreach (var c in d.DumperLoadCycles) foreach (var s in new[] { c.LoadCycle, c.UnloadCycle })
-                Console.WriteLine($"cycle {c.CycleNum}.{s.Type}: {s.Load}t {s.LoadPercent}% {s.Time}s/{s.AcculTime}s {s.Distance}m {s.AVGSlopePercent}% gear {s.AVGGear} ARC {s.ARC}");
-        Console.WriteLine($"means {d.AVGCycleTime}s {d.AVGTruckDistance}m");
+                Console.WriteLine($"cycle {c.CycleNum}.{s.Type}: {s.Load}t {s.LoadPercent}% {s.Time}s/{s.AcculTime}s {s.Distance}m {s.AVGSlopePercent}% gear {s.AVGGear} ARC {s.ARC} {s.AVGSpeed}km/h");
+        Console.WriteLine($"means {d.AVGCycleTime}s {d.AVGTruckDistance}m {root.GetComponent<DumperCycleComponent>().AVGCycleSpeed}km/h");
         GameObject.Destroy(root);
         foreach (var recorder in new[] { typeof(ShovelCycleComponent), typeof(ExcavatorCycleComponent) })
         {

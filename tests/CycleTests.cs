@@ -140,14 +140,16 @@ public class CycleTests : EngineFixture
         dumper.transform.rotation = Quaternion.Euler(-5.71f, 0, 0);
         Drive(60);
         DumperLoadCycle first = cycles.DumperLoadCycles.Single();
-        Assert.Equal((50, 50, 4, 4, 40, true), (first.LoadCycle.Load, first.LoadCycle.LoadPercent, first.LoadCycle.Time,
-            first.LoadCycle.AcculTime, first.LoadCycle.Distance, first.LoadCycle.ARC));
+        Assert.Equal((50, 50, 4, 4, 40, true, 36), (first.LoadCycle.Load, first.LoadCycle.LoadPercent, first.LoadCycle.Time,
+            first.LoadCycle.AcculTime, first.LoadCycle.Distance, first.LoadCycle.ARC, first.LoadCycle.AVGSpeed));
         dumper.GetComponent<VPVehicleController>().data.Set(Channel.Vehicle, 12, 0);
         Engine.Run(1);
         Assert.Equal((1, 8, 10, 2), (first.UnloadCycle.Type, first.UnloadCycle.Distance, first.UnloadCycle.AVGSlopePercent, first.UnloadCycle.AVGGear));
         Drive(20);
         Assert.Equal(new[] { 1, 2 }, cycles.DumperLoadCycles.Select(c => c.CycleNum));
         Assert.Equal(((4 + 5) / 2, (40 + 40) / 2), (cycles.AVGCycleTime, cycles.AVGTruckDistance));
+        Assert.Equal((36 + first.UnloadCycle.AVGSpeed) / 2, cycles.AVGCycleSpeed);
+        Assert.InRange(first.UnloadCycle.AVGSpeed, 20, 30);
     }
 
     [Fact]
@@ -260,6 +262,8 @@ public class CycleTests : EngineFixture
     {
         Shovel(typeof(ShovelCycleComponent));
         traffic.loadingPoint = traffic.transform;
+        Press(KeyCode.E);
+        Assert.DoesNotContain(Logs, l => l.StartsWith("Exception"));
         Pass(8, 7);
         Press(KeyCode.H);
         Engine.Run(3);
@@ -273,6 +277,9 @@ public class CycleTests : EngineFixture
         bucket.SetCargo(3);
         Engine.Frame();
         Assert.Equal((2, 1), (Truck.TruckNum, Truck.shovelCycle.Single().CycleNum));
+        Press(KeyCode.E);
+        Press(KeyCode.E);
+        Assert.Equal((16 + 0) / 2, loader.AVGTruckLoad);
     }
 
     [Theory]

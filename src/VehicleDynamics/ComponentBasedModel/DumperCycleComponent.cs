@@ -119,8 +119,7 @@ namespace VehicleDynamics.ComponentBasedModel
         // cuando el dumper entra en la zona de carga/descarga
         private void OnUnloadZoneEnter(UnloadZoneChecker checker)
         {
-            // Exit also overwrites this field with the exiting checker, so it is never cleared
-            // back to null on leaving a zone.
+            // The zone the dumper is in; leaving it clears the field back to null.
             currentLoadUnloadZone = checker;
 
             //si estamos fuera del ciclo y el dumper al menos entra en alguna zona de carga/descarga
@@ -171,7 +170,10 @@ namespace VehicleDynamics.ComponentBasedModel
 
         private void OnUnloadZoneExit(UnloadZoneChecker checker)
         {
-            currentLoadUnloadZone = checker;
+            if (currentLoadUnloadZone == checker)
+            {
+                currentLoadUnloadZone = null;
+            }
         }
 
         private void OnUnloaded(float addedCargo)
@@ -372,6 +374,10 @@ namespace VehicleDynamics.ComponentBasedModel
                 
                 _avgSlopePercentSubcycle.Add(_sensorController.SlopePercentage);
                 currentSubcycle.AVGSlopePercent = Mathf.RoundToInt(_avgSlopePercentSubcycle.Mean);
+
+                _avgSpeedSubcycle.Add(_sensorController.SpeedInKilometersPerHour);
+                currentSubcycle.AVGSpeed = Mathf.RoundToInt(_avgSpeedSubcycle.Mean);
+                currentSubcycle.MaxSpeed = Mathf.Max(currentSubcycle.MaxSpeed, Mathf.RoundToInt(_sensorController.SpeedInKilometersPerHour));
 
                 if (!currentSubcycle.ARC)
                 {

@@ -145,7 +145,11 @@ namespace VehicleDynamics.ComponentBasedModel
         /// </summary>
         protected override void OnEndOfTruckPressed(InputEventData obj)
         {
-            CalculateAverageCycleValues();
+            // Only an open truck is averaged: none is open before the first cargo or once closed.
+            if (_recordingCycle)
+            {
+                CalculateAverageCycleValues();
+            }
             
             // A pending close coroutine is stopped so it cannot later add to a truck that is
             // already finished.
@@ -408,6 +412,7 @@ namespace VehicleDynamics.ComponentBasedModel
             {
                 _sceneryCargoManager.OnUnloaded -= OnUnloaded;
             }
+            _deformableTerrainsService.OnServiceReady -= OnDeformableTerrainsServiceReady;
             
             StopAllCoroutines();
         }

@@ -4,13 +4,18 @@ using VehicleDynamics.ComponentBasedModel;
 namespace VehicleDynamics.Sensor
 {
     /// <summary>
-    /// Measures the vehicle's travelled distance and the slope it stands on.
+    /// Measures the vehicle's travelled distance, its speed and the slope it stands on.
     /// </summary>
     public class SensorControllerComponent : VehicleComponent
     {
         private Vector3 _lastPosition;
 
         public float DistanceTraveledInMeters { get; private set; }
+
+        /// <summary>
+        /// The distance of the last frame over its time.
+        /// </summary>
+        public float SpeedInKilometersPerHour { get; private set; }
 
         /// <summary>
         /// Rise over run of the vehicle's forward axis ×100; positive nose up.
@@ -25,7 +30,9 @@ namespace VehicleDynamics.Sensor
         public override void OnUpdate()
         {
             Vector3 position = transform.position;
-            DistanceTraveledInMeters += Vector3.Distance(position, _lastPosition);
+            float distance = Vector3.Distance(position, _lastPosition);
+            DistanceTraveledInMeters += distance;
+            SpeedInKilometersPerHour = Time.deltaTime > 0 ? distance / Time.deltaTime * 3.6f : 0;
             _lastPosition = position;
 
             Vector3 forward = transform.forward;
