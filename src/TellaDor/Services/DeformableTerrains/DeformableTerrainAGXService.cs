@@ -212,10 +212,11 @@ namespace TellaDor.Services.DeformableTerrains
         }
 
         /// <summary>
-        /// Only the cargo manager is released here; network handlers are not unregistered.
+        /// The network handler and the cargo manager are released here.
         /// </summary>
         public void FinalizeInScene()
         {
+            NetDispose();
             // The cargo manager stays null in replay mode, so this check is needed there.
             if (ObjectUtil.IsNotNull(sceneryCargoManager))
             {
@@ -326,14 +327,14 @@ namespace TellaDor.Services.DeformableTerrains
         }
 
         /// <summary>
-        /// In simulation mode the unregister call uses networkMessageId, which nothing shown
-        /// assigns.
+        /// Unregisters the server handler that InitNet registered: the identity handler in
+        /// simulation mode, the broadcast in instructor mode.
         /// </summary>
         void NetDispose()
         {
             if (simMode.IsSimulationMode())
             {
-                netService.UnRegisterClientMessageHandler(networkMessageId);
+                netService.UnRegisterServerMessageHandler(NetMessageType.INSTRUCTOR_VEHICLE_NETID);
             }
             else if (simMode.IsInstructorMode())
             {
