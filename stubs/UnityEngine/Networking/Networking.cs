@@ -65,7 +65,6 @@ namespace UnityEngine.Networking
 
         public NetworkConnection connection { get; internal set; }
         public void RegisterHandler(short msgType, NetworkMessageDelegate handler) { m_handlers[msgType] = handler; }
-        public void UnregisterHandler(short msgType) { m_handlers.Remove(msgType); }
         public bool Send(short msgType, MessageBase msg) { NetworkServer.Receive(msgType, msg, connection); return true; }
     }
 

@@ -10,7 +10,6 @@ namespace TellaDor.Services.Network
         void RegisterServerMessageHandler(NetMessageType type, NetworkMessageDelegate handler);
         void RegisterServerBroadcastOthers<T>(NetMessageType type) where T : MessageBase, new();
         void ClientSendMessageToServer(NetMessageType type, MessageBase message);
-        void UnRegisterClientMessageHandler(NetworkMessageID id);
         void UnRegisterServerMessageHandler(NetMessageType type);
     }
 }

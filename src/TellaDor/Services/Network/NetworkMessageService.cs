@@ -39,11 +39,6 @@ namespace TellaDor.Services.Network
             _client.Send((short)type, message);
         }
 
-        public void UnRegisterClientMessageHandler(NetworkMessageID id)
-        {
-            _client.UnregisterHandler((short)id);
-        }
-
         public void UnRegisterServerMessageHandler(NetMessageType type)
         {
             NetworkServer.UnregisterHandler((short)type);
