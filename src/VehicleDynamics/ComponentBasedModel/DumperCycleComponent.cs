@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using VehicleDynamics.Sensor;
 using Zenject;
 
 namespace VehicleDynamics.ComponentBasedModel
@@ -24,12 +23,11 @@ namespace VehicleDynamics.ComponentBasedModel
         
         [SerializeField]
         private Collider iaCollider;
-        private List<UnloadZoneChecker> _unloadZoneChecker;
+        private List<UnloadZoneChecker> _unloadZoneCheckers;
 
         private ILoad dumperLoad;
         private IDumperBrakes dumperBrakes;
         private IGearbox gearbox;
-        private SensorControllerComponent sensorController;
 
         [SerializeField]
         private UnloadZoneChecker currentLoadUnloadZone;
@@ -79,8 +77,8 @@ namespace VehicleDynamics.ComponentBasedModel
             meanTruckDistance = new TinyMean();
             // Zone checkers are gathered once at Init; checkers spawned later are never
             // subscribed.
-            _unloadZoneChecker = new List<UnloadZoneChecker>(FindObjectsOfType<UnloadZoneChecker>());
-            SubscribeToUnloadZoneChecker();
+            _unloadZoneCheckers = new List<UnloadZoneChecker>(FindObjectsOfType<UnloadZoneChecker>());
+            SubscribeToUnloadZoneCheckers();
         }
 
         public override void InjectDependencies(IContainer container)
@@ -88,7 +86,6 @@ namespace VehicleDynamics.ComponentBasedModel
             base.InjectDependencies(container);
             dumperLoad = container.GetVehicleComponent<ILoad>();
             dumperBrakes = container.GetVehicleComponent<IDumperBrakes>();
-            sensorController = container.GetVehicleComponent<SensorControllerComponent>();
             gearbox = container.GetVehicleComponent<IGearbox>();
             // Unsubscribes itself on first call so the collider lookup runs only once per
             // simulation start.
@@ -102,14 +99,14 @@ namespace VehicleDynamics.ComponentBasedModel
             
             // Picks the first child collider tagged "Player" on layer "P_UserVehicle"; it stays
             // null if none matches, and the completeness check during loading then receives null.
-            iaCollider = GetComponentsInChildren<Collider>()?.ToList()
+            iaCollider = GetComponentsInChildren<Collider>()
                 .FirstOrDefault(c => c.CompareTag("Player") &&
                                      c.gameObject.layer == LayerMask.NameToLayer("P_UserVehicle"));
         }
 
-        private void SubscribeToUnloadZoneChecker()
+        private void SubscribeToUnloadZoneCheckers()
         {
-            foreach (var checker in _unloadZoneChecker)
+            foreach (var checker in _unloadZoneCheckers)
             {
                 checker.OnUnloadZoneEnter += OnUnloadZoneEnter;
                 checker.OnUnloadZoneExit += OnUnloadZoneExit;
@@ -144,8 +141,7 @@ namespace VehicleDynamics.ComponentBasedModel
             // the next one, so one cycle spans load zone to load zone.
             if (checker.loadZone == UnloadZoneChecker.LoadZone.LoadZone)
             {
-                if (currentSubcycle.Type == 1
-                    && currentSubcycle.Type != 0)
+                if (currentSubcycle.Type == 1)
                 {
                     CalculateAverageCycleValues();
                     ResetCountersCurrentCycle();
@@ -424,9 +420,9 @@ namespace VehicleDynamics.ComponentBasedModel
                 _sceneryCargoManager.OnUnloaded -= OnUnloaded;
             }
 
-            if (_unloadZoneChecker != null)
+            if (_unloadZoneCheckers != null)
             {
-                foreach (var checker in _unloadZoneChecker)
+                foreach (var checker in _unloadZoneCheckers)
                 {
                     checker.OnUnloadZoneEnter -= OnUnloadZoneEnter;
                     checker.OnUnloadZoneExit -= OnUnloadZoneExit;

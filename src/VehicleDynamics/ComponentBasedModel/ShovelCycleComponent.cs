@@ -83,10 +83,10 @@ namespace VehicleDynamics.ComponentBasedModel
             vehicleContainers = GetComponentsInChildren<VehicleCargoContainer>();
             bucket = container.GetVehicleComponent<IBucket>();
 
-            foreach (var container1 in vehicleContainers)
+            foreach (var vehicleContainer in vehicleContainers)
             {
-                container1.OnCargoVariation += OnShovelCargoVariation;
-                container1.OnRatioVariation += OnShovelCargoRatioVariation;
+                vehicleContainer.OnCargoVariation += OnShovelCargoVariation;
+                vehicleContainer.OnRatioVariation += OnShovelCargoRatioVariation;
             }
 
             // The scenery cargo manager only exists once the terrain service is ready, so
@@ -417,14 +417,14 @@ namespace VehicleDynamics.ComponentBasedModel
             StopAllCoroutines();
         }
         
-        private float ToKilogram(float _tons)
+        private float ToKilogram(float tons)
         {
-            return _tons * 1000;
+            return tons * 1000;
         }
         
-        private float ToTons(float _kg)
+        private float ToTons(float kg)
         {
-            return _kg / 1000;
+            return kg / 1000;
         }
 
         public int TotalSubcyclesCounter => _totalSubcyclesCounter;
