@@ -51,7 +51,7 @@ namespace TellaDor.Services.DeformableTerrains
         /// <summary>
         /// List of UnloadZoneChecker on scene
         /// </summary>
-        private List<UnloadZoneChecker> _unloadZoneChecker;
+        private List<UnloadZoneChecker> _unloadZoneCheckers;
 
         /// <summary>
         /// Shovel descriptor
@@ -95,7 +95,7 @@ namespace TellaDor.Services.DeformableTerrains
                 // A second instance reports a failure and stops, so neither the ready flag nor the
                 // ready event is raised for it.
                 OnServiceFailed?.Invoke(this, ServiceFailureType.SERVICE_ERROR, ServiceFailureSubType.SUBCODE_OPERATION_FAILED,
-                 string.Format("Service {0} has been instanced twice", ServiceName)); ;
+                 string.Format("Service {0} has been instanced twice", ServiceName));
 
                 return;
             }
@@ -104,7 +104,7 @@ namespace TellaDor.Services.DeformableTerrains
             // added later are not picked up.
             _deformableTerrains = new List<AGXUnity.Model.DeformableTerrain>(FindObjectsOfType<AGXUnity.Model.DeformableTerrain>());
             _heightFields = new List<HeightField>(FindObjectsOfType<HeightField>());
-            _unloadZoneChecker = new List<UnloadZoneChecker>(FindObjectsOfType<UnloadZoneChecker>());
+            _unloadZoneCheckers = new List<UnloadZoneChecker>(FindObjectsOfType<UnloadZoneChecker>());
             // Asked for in every mode, so a main vehicle must exist even on the instructor
             // station.
             userLoadManager = _vehicleService.MainVehicle.GetComponentInVehicle<ILoadManager>();
@@ -293,7 +293,7 @@ namespace TellaDor.Services.DeformableTerrains
         /// <returns>List of UnloadZones on scene.</returns>
         public List<UnloadZoneChecker> GetUnloadZoneCheckers()
         {
-            return _unloadZoneChecker;
+            return _unloadZoneCheckers;
         }
 
         #endregion
@@ -332,11 +332,7 @@ namespace TellaDor.Services.DeformableTerrains
         /// </summary>
         void NetDispose()
         {
-            if (simMode.IsSimulationMode())
-            {
-                netService.UnRegisterServerMessageHandler(NetMessageType.INSTRUCTOR_VEHICLE_NETID);
-            }
-            else if (simMode.IsInstructorMode())
+            if (simMode.IsSimulationMode() || simMode.IsInstructorMode())
             {
                 netService.UnRegisterServerMessageHandler(NetMessageType.INSTRUCTOR_VEHICLE_NETID);
             }
