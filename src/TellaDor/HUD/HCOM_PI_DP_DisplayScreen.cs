@@ -125,9 +125,9 @@ namespace TellaDor.HUD
 
         private void CheckValues()
         {
-            if (_telemetryService.TryGetValue(TelemetryId.Velocity, out var value) && _descriptor.velocityText != null)
+            if (_telemetryService.TryGetValue(TelemetryId.Velocity, out var velocity) && _descriptor.velocityText != null)
             {
-                velocityValue = value;
+                velocityValue = velocity;
 
 
                 // Zero gets its own branch so it always shows as "0.0".
@@ -151,16 +151,16 @@ namespace TellaDor.HUD
                 _descriptor.fakeWorkHoursText.text = "1210.1";
             }
 
-            if (_telemetryService.TryGetValue(TelemetryId.CurrentDaytimeHour, out var value2) && _descriptor.hourText != null)
+            if (_telemetryService.TryGetValue(TelemetryId.CurrentDaytimeHour, out var hour) && _descriptor.hourText != null)
             {
-                timeValue = value2;
-                if (value2 != 0)
+                timeValue = hour;
+                if (hour != 0)
                 {
                     // Splits on the decimal point, whatever the system's culture; a whole hour has
                     // no minutes part and ":00" is added.
-                    string[] fakeTime = value2.ToString(CultureInfo.InvariantCulture).Split('.');
+                    string[] fakeTime = hour.ToString(CultureInfo.InvariantCulture).Split('.');
                     // Pads hours below 10 to two digits, e.g. 7.3 gives "07" and "3", so "07:3".
-                    if (value2 < 10)
+                    if (hour < 10)
                     {
                         fakeTime[0] = "0" + fakeTime[0];
 
@@ -182,16 +182,16 @@ namespace TellaDor.HUD
 
             }
 
-            if (_telemetryService.TryGetValue(TelemetryId.ManualGear, out var value1)
+            if (_telemetryService.TryGetValue(TelemetryId.ManualGear, out var manualGear)
             && _descriptor.gearText1 != null && KeyState == 1 && autoGearValue == 4)
             {
-                manualGearValue = value1;
+                manualGearValue = manualGear;
                 _descriptor.gearText1.text = manualGearValue.ToString();
             }
 
-            if (_telemetryService.TryGetValue(TelemetryId.AutomaticMode, out var value3) && _descriptor.gearText2 != null)
+            if (_telemetryService.TryGetValue(TelemetryId.AutomaticMode, out var automaticMode) && _descriptor.gearText2 != null)
             {
-                autoGearValue = value3;
+                autoGearValue = automaticMode;
 
                 // Modes 1 and 3 both show "N"; every mode except 4 also blanks the manual gear,
                 // and other values leave the text as it is.

@@ -13,7 +13,7 @@ namespace TellaDor.HUD
         private HDES_PI_DP_DriveTrainGear _descriptor;
         private float gearValue = -10f;
         private float programValue = -10f;
-        private float gearText = 0f;
+        private float manualGearValue = 0f;
 
         public override void InitializeComponent(IHScreen screen, IHComponentDescriptor descriptor)
         {
@@ -46,11 +46,11 @@ namespace TellaDor.HUD
 
         private void CheckValues()
         {
-            if (_telemetryService.TryGetValue(TelemetryId.AutomaticGear, out var value) && gearValue != value)
+            if (_telemetryService.TryGetValue(TelemetryId.AutomaticGear, out var automaticGear) && gearValue != automaticGear)
             {
                 // Gear values map to image indices out of order: 1→5, 2→4, 3→3, 4→2, 5→0, 6→1.
                 // gearImages needs at least six entries.
-                switch (value)
+                switch (automaticGear)
                 {
                     case 1:
                         foreach (var image in _descriptor.gearImages)
@@ -98,19 +98,19 @@ namespace TellaDor.HUD
 
                 // The gear is remembered even when it matches no case, so such a value clears
                 // nothing and is not handled again.
-                gearValue = value;
+                gearValue = automaticGear;
 
             }
-            if (_telemetryService.TryGetValue(TelemetryId.PreselectedGear, out var value2) && _descriptor.programText != null && value2 != programValue)
+            if (_telemetryService.TryGetValue(TelemetryId.PreselectedGear, out var preselectedGear) && _descriptor.programText != null && preselectedGear != programValue)
             {
-                programValue = value2;
+                programValue = preselectedGear;
                 _descriptor.programText.text = programValue.ToString();
             }
 
-            if (_telemetryService.TryGetValue(TelemetryId.ManualGear, out var value3) && _descriptor.gearText != null && value3 != gearText)
+            if (_telemetryService.TryGetValue(TelemetryId.ManualGear, out var manualGear) && _descriptor.gearText != null && manualGear != manualGearValue)
             {
-                gearText = value3;
-                _descriptor.gearText.text = gearText.ToString();
+                manualGearValue = manualGear;
+                _descriptor.gearText.text = manualGearValue.ToString();
             }
         }
 

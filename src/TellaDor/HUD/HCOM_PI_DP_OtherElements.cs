@@ -73,23 +73,23 @@ namespace TellaDor.HUD
 
         private void CheckValues()
         {
-            if (_telemetryService.TryGetValue(TelemetryId.LockedThrottle, out var value)
-                && _descriptor.lockAccekeratorImage != null && value != lockedThrottleValue)
+            if (_telemetryService.TryGetValue(TelemetryId.LockedThrottle, out var lockedThrottle)
+                && _descriptor.lockAccekeratorImage != null && lockedThrottle != lockedThrottleValue)
             {
-                lockedThrottleValue = value;
+                lockedThrottleValue = lockedThrottle;
                 ApplyOnPanel(TelemetryId.LockedThrottle, lockedThrottleValue);
 
             }
 
-            if (_telemetryService.TryGetValue(TelemetryId.AutoRetarderMode, out var value2)
-                && _descriptor.retarderImage != null && value2 != retarderValue)
+            if (_telemetryService.TryGetValue(TelemetryId.AutoRetarderMode, out var autoRetarderMode)
+                && _descriptor.retarderImage != null && autoRetarderMode != retarderValue)
             {
-                retarderValue = value2;
+                retarderValue = autoRetarderMode;
                 ApplyOnPanel(TelemetryId.AutoRetarderMode, retarderValue);
 
             }
 
-            if (_telemetryService.TryGetValue(TelemetryId.DumpStatus, out var value3))
+            if (_telemetryService.TryGetValue(TelemetryId.DumpStatus, out var dumpStatus))
             {
                 // With the key off, the body always shows image 0, and the position is forgotten so
                 // that key on shows it again.
@@ -104,13 +104,13 @@ namespace TellaDor.HUD
                 }
                 else
                 {
-                    if (_descriptor.topBoxImages.Length != 0 && value3 != topBoxValue)
+                    if (_descriptor.topBoxImages.Length != 0 && dumpStatus != topBoxValue)
                     {
                         // Positions 0–4 map straight to images 0–4; others are recorded but change
                         // nothing.
-                        topBoxValue = value3;
+                        topBoxValue = dumpStatus;
 
-                        switch (value3)
+                        switch (dumpStatus)
                         {
                             case 0:
                                 foreach (var image in _descriptor.topBoxImages)

@@ -18,7 +18,7 @@ namespace TellaDor.HUD
         /// </summary>
         private float tolvaDegreesValue = -10F;
         private float lockValue = 0;
-        private float floatImage = 0;
+        private float floatValue = 0;
         private float upValue = 0;
         private float downValue = 0;
         private float groundInclinationValue = -10F;
@@ -61,51 +61,51 @@ namespace TellaDor.HUD
 
         private void CheckValues()
         {
-            if (_telemetryService.TryGetValue(TelemetryId.DumpUp, out var value2) && _descriptor.upImage != null && value2 != upValue)
+            if (_telemetryService.TryGetValue(TelemetryId.DumpUp, out var dumpUp) && _descriptor.upImage != null && dumpUp != upValue)
             {
-                upValue = value2;
+                upValue = dumpUp;
                 ApplyOnPanel(TelemetryId.DumpUp, upValue);
             }
-            if (_telemetryService.TryGetValue(TelemetryId.DumpDown, out var value3) && _descriptor.downImage != null
-                && value3 != downValue)
+            if (_telemetryService.TryGetValue(TelemetryId.DumpDown, out var dumpDown) && _descriptor.downImage != null
+                && dumpDown != downValue)
             {
-                downValue = value3;
+                downValue = dumpDown;
                 ApplyOnPanel(TelemetryId.DumpDown, downValue);
             }
 
-            if (_telemetryService.TryGetValue(TelemetryId.DumpFixed, out var value) && _descriptor.lockImage != null
-                && value != lockValue)
+            if (_telemetryService.TryGetValue(TelemetryId.DumpFixed, out var dumpFixed) && _descriptor.lockImage != null
+                && dumpFixed != lockValue)
             {
-                lockValue = value;
+                lockValue = dumpFixed;
                 ApplyOnPanel(TelemetryId.DumpFixed, lockValue);
             }
-            if (_telemetryService.TryGetValue(TelemetryId.DumpPosition, out var value1)
-            && _descriptor.tolvaDegreesText != null && tolvaDegreesValue != value1)
+            if (_telemetryService.TryGetValue(TelemetryId.DumpPosition, out var dumpPosition)
+            && _descriptor.tolvaDegreesText != null && tolvaDegreesValue != dumpPosition)
             {
-                tolvaDegreesValue = value1;
+                tolvaDegreesValue = dumpPosition;
                 // Telemetry is scaled by 100 for display, e.g. 0.25 gives "25.00º".
                 _descriptor.tolvaDegreesText.text = (tolvaDegreesValue * 100f).ToString("F2") + "º";
             }
 
-            if (_telemetryService.TryGetValue(TelemetryId.FloatingMode, out var value4) && _descriptor.floatImage != null && value4 != floatImage)
+            if (_telemetryService.TryGetValue(TelemetryId.FloatingMode, out var floatingMode) && _descriptor.floatImage != null && floatingMode != floatValue)
             {
-                floatImage = value4;
+                floatValue = floatingMode;
 
-                ApplyOnPanel(TelemetryId.FloatingMode, floatImage);
+                ApplyOnPanel(TelemetryId.FloatingMode, floatValue);
 
             }
 
-            if (_telemetryService.TryGetValue(TelemetryId.CurrentLoadingPercent, out var value5) && value5 != tolvaLoadValue)
+            if (_telemetryService.TryGetValue(TelemetryId.CurrentLoadingPercent, out var loadingPercent) && loadingPercent != tolvaLoadValue)
             {
-                tolvaLoadValue = value5;
+                tolvaLoadValue = loadingPercent;
 
                 // Load and slope texts are used without null checks, unlike the other fields.
                 _descriptor.tolvaLoadText.text = "LOADED " + tolvaLoadValue.ToString("F2") + "%";
             }
 
-            if (_telemetryService.TryGetValue(TelemetryId.Pitching, out var value6) && value6 != groundInclinationValue)
+            if (_telemetryService.TryGetValue(TelemetryId.Pitching, out var pitching) && pitching != groundInclinationValue)
             {
-                groundInclinationValue = value6;
+                groundInclinationValue = pitching;
 
                 _descriptor.groundInclinationText.text = groundInclinationValue.ToString("F2") + "%";
             }

@@ -13,7 +13,7 @@ namespace TellaDor.HUD
     {
         private HDES_PI_DP_SteeringRetarder _descriptor;
 
-        private float steeringDegrees = 0f;
+        private float steeringValue = 0f;
         private float retarderValue = 0f;
         private float autoRetarderValue = 0f;
 
@@ -33,16 +33,16 @@ namespace TellaDor.HUD
 
         private void CheckValues()
         {
-            if (_telemetryService.TryGetValue(TelemetryId.SteerPosition, out var value) && _descriptor.steeringImage != null && _descriptor.steeringDegreesText != null &&
-                value != steeringDegrees)
+            if (_telemetryService.TryGetValue(TelemetryId.SteerPosition, out var steerPosition) && _descriptor.steeringImage != null && _descriptor.steeringDegreesText != null &&
+                steerPosition != steeringValue)
             {
-                steeringDegrees = value;
-                OnSteerPosition(steeringDegrees);
+                steeringValue = steerPosition;
+                OnSteerPosition(steeringValue);
             }
 
-            if (_telemetryService.TryGetValue(TelemetryId.ManualRetarder, out var value1) && _descriptor.retarderSlider != null && _descriptor.retarderPercentageText != null && value1 != retarderValue)
+            if (_telemetryService.TryGetValue(TelemetryId.ManualRetarder, out var manualRetarder) && _descriptor.retarderSlider != null && _descriptor.retarderPercentageText != null && manualRetarder != retarderValue)
             {
-                retarderValue = value1;
+                retarderValue = manualRetarder;
                 _descriptor.retarderSlider.value = retarderValue;
                 // The slider takes the raw value while the text is scaled, e.g. 0.4 reads
                 // "40.00%".
@@ -50,9 +50,9 @@ namespace TellaDor.HUD
 
             }
 
-            if (_telemetryService.TryGetValue(TelemetryId.AutoRetarderMode, out var value2) && _descriptor.autoRetarderText != null && value2 != autoRetarderValue)
+            if (_telemetryService.TryGetValue(TelemetryId.AutoRetarderMode, out var autoRetarderMode) && _descriptor.autoRetarderText != null && autoRetarderMode != autoRetarderValue)
             {
-                autoRetarderValue = value2;
+                autoRetarderValue = autoRetarderMode;
                 // Only exactly 1 reads ON; any other value reads OFF.
                 if (autoRetarderValue == 1)
                 {
