@@ -5,7 +5,7 @@ using VehiclePhysics.Specialized;
 using Xunit;
 using static EdyCommonTools.MathUtility;
 
-// One test per vehicle job, then the rules and error paths they rest on.
+// The aerial ladder truck, the dump truck and the excavator, with the rules and error paths they rest on.
 public class VehicleTests : EngineFixture
 {
     static T Vehicle<T>(Type other) where T : Component => new GameObject("V", typeof(VPVehicleController), other).AddComponent<T>();
