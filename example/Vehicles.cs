@@ -24,7 +24,7 @@ public static partial class Program
         ai.aerialSwingInput = 0.3f; ai.aerialElevationInput = ai.aerialLadderInput = 1; ai.aerialBasketDeploy = true;
         ai.stabilizerRLInput = ai.stabilizerRRInput = false; ai.stabilizerExtensionInput = ai.stabilizerPistonInput = 1;
         Engine.Run(4);
-        WriteLine($"aerial: step {Time.fixedDeltaTime}, slots 10..20: {string.Join(" ", ac.vehicle.data.Get(0)[10..])}");
+        WriteLine($"aerial: step {Time.fixedDeltaTime}, slots 10..20: {string.Join(" ", ac.vehicle.data.Get(Channel.Input)[10..])}");
         Write($"4 s: swing {F(sw.angle)} pitch {F(MathUtility.ClampAngle(sw.joint.transform.eulerAngles.x))} elev {F(el.angle)} ladder {F(ac.ladder4.position)} {ac.ladder4.direction} basket {F(bk.angle)}; legs FL, RR:");
         foreach (var l in new[] { ac.stabilizerExtensionFL, ac.stabilizerPistonFL, ac.stabilizerExtensionRR, ac.stabilizerPistonRR }) Write($" {F(l.position)}/{l.maxPosition} {l.direction}");
         ai.aerialBasketDeploy = false; Engine.Run(3); WriteLine($"\nstowed: basket {F(bk.angle)}");
@@ -33,7 +33,7 @@ public static partial class Program
         var vc = dc.GetComponent<VPVehicleController>(); var dx = dc.GetComponent<DumperExtendedControl>(); var gb = vc.gearbox; gb.automaticGearUpRevs = 1900;
         dc.dumpBodyJoint = J(dc); dc.dumpBodyTransform = new GameObject().transform;
         dc.GetComponent<DumperControlInput>().movementRate = 1.5f;
-        int[] inp = vc.data.Get(0), veh = vc.data.Get(1);
+        int[] inp = vc.data.Get(Channel.Input), veh = vc.data.Get(Channel.Vehicle);
         float rpm = 700, pedal = 0, slope = 0, hb = 0; veh[3] = 1; veh[12] = 2; veh[13] = 6;
         void Say(string s, float t, KeyCode key = 0)
         {   // host physics: rpm from throttle, slope, retarder

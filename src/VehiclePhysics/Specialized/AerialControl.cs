@@ -87,7 +87,7 @@ public class AerialControl : VehicleBehaviour
     public override void OnEnableVehicle()
     {
         // Create custom bus. Aerial inputs are stored after the first 10 entries of the input channel.
-		vehicle.data.bus[0] = new int[10 + AerialInput.Max];
+		vehicle.data.bus[Channel.Input] = new int[10 + AerialInput.Max];
 		
 		// Force minimum physics rate
         if (forceMinimumPhysicsRate)
