@@ -64,7 +64,6 @@ namespace TellaDor.Services.DeformableTerrains
         [Inject] INetworkMessageService netService;
         [Inject] ISimulatorModes simMode;
 
-        NetworkMessageID networkMessageId;
         bool _initialrequest;
 
         public event Action IsVehiclePoolReady;
